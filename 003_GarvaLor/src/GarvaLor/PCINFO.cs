@@ -1,0 +1,16 @@
+namespace GarvaLor
+{
+    /// <summary>
+    /// User-defined PC columns INFO1 to INFO5, with headings in PCTITLE. DELETED is stored as
+    /// INTEGER.
+    /// </summary>
+    class PCINFO : BaseTable
+    {
+        public string INFO1 { get; set; }
+        public string INFO2 { get; set; }
+        public string INFO3 { get; set; }
+        public string INFO4 { get; set; }
+        public string INFO5 { get; set; }
+        public short DELETED { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PageCtrl
+{
+    /// <summary>
+    /// Has no members, so it holds no state or behaviour.
+    /// </summary>
+    class PageUtil
+    {
+    }
+}
