@@ -87,9 +87,9 @@ namespace GarvaLor
             // 不要使用GetEntryAssembly这种方式，因为对于容器中load的DLL来说这样获取到的是EXE进程本身而不是DLL
             Assembly assembly = Assembly.GetCallingAssembly();
             string fullPath = assembly.Location;
-            // Splits at the last backslash: the location keeps its trailing separator and the name
-            // is just the file name.
-            int nIndex = fullPath.LastIndexOf('\\');
+            // Splits at the last directory separator: the location keeps its trailing separator and
+            // the name is just the file name.
+            int nIndex = fullPath.LastIndexOf(Path.DirectorySeparatorChar);
             this.AssemblyLocation = fullPath.Substring(0, nIndex + 1);
             this.AssemblyName = fullPath.Remove(0, nIndex + 1);
 

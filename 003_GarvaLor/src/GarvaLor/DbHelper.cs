@@ -17,8 +17,9 @@ namespace GarvaLor
     public static class DbHelper
     {       /// <summary>
             /// 数据库路径
+            /// Set by the CommonEnvironment constructor, and null until one has been built.
             /// </summary>
-        public static String DbPath = "";
+        public static String DbPath { get; set; }
         /// <summary>
         /// 加密秘钥
         /// </summary>
@@ -80,9 +81,9 @@ namespace GarvaLor
                     SCmd.CommandText = tb.GetInsertRecordStr(tbname); SCmd.ExecuteNonQuery();
                     tb.SetData("DalveraCAD Mechanical", "RENVEVEL10\\_20__\\_%", ProductOem.GCAD.ToString());
                     SCmd.CommandText = tb.GetInsertRecordStr(tbname); SCmd.ExecuteNonQuery();
-                    tb.SetData("TALNENEX PRO", "TALNENEX1\\_%", ProductOem.TALNENEX.ToString());
+                    tb.SetData("TALNENEX PRO", "TALNENEX1\\_%", "TALNENEX");
                     SCmd.CommandText = tb.GetInsertRecordStr(tbname); SCmd.ExecuteNonQuery();
-                    tb.SetData("TALNENEX STD", "TALNENEX2\\_%", ProductOem.TALNENEX.ToString());
+                    tb.SetData("TALNENEX STD", "TALNENEX2\\_%", "TALNENEX");
                     SCmd.CommandText = tb.GetInsertRecordStr(tbname); SCmd.ExecuteNonQuery();
                 }
 
