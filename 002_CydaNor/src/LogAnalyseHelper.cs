@@ -104,9 +104,9 @@ namespace CydaNor
 
             // Loads the saved read offset (LINES), the current date (LASTDAY) and the latest time
             // of day seen (REPLTIME). If loading fails, the pass ends before anything is read.
-            ErrorStatus eQueryResult = DbHelper.SelectDataByLOG(ref m_logLog);
+            ErrorStatus eQueryResult = DbHelper.SelectDataByLOG(out m_logLog);
 
-            if (eQueryResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+            if (eQueryResult != ErrorStatus.eOk)
             {
                 LogHelper.WriteLog(m_strQueryLOG_LOGError);
                 return;
@@ -151,7 +151,7 @@ namespace CydaNor
                         }
 
                         ErrorStatus eUpdateResult = DbHelper.UpdateLogDataToLOG(GetLog_Log_Writer(m_logLog));
-                        if (eUpdateResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                        if (eUpdateResult != ErrorStatus.eOk)
                             LogHelper.WriteLog(m_strUpdateLOG_LOGFailed + "(" + eUpdateResult.ToString() + ")");
                     }
                 }
@@ -168,30 +168,30 @@ namespace CydaNor
 
                         //保存
                         ErrorStatus eUpdateResult = DbHelper.UpdateLogDataToLOG(GetLog_Log_Writer(m_logLog));
-                        if (eUpdateResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                        if (eUpdateResult != ErrorStatus.eOk)
                             LogHelper.WriteLog(m_strUpdateLOG_LOGFailed + " (SERVER_START_ON:" + eUpdateResult.ToString() + ")");
 
                         //判断数据库最后一条数据是否为“EXITING_DUE_TO”
                         EventType eLastEvent = new EventType();
                         // If this query fails, the whole line is skipped, including the server
                         // start insert. An empty table means there is nothing to check in.
-                        ErrorStatus eResult = DbHelper.SelectLastETypeByLM(ref eLastEvent);
-                        if (eResult != ErrorStatus.ErrorStatus_SUCCESSFUL && eResult != ErrorStatus.ErrorStatus_TableIsEmpty)
+                        ErrorStatus eResult = DbHelper.SelectLastETypeByLM(out eLastEvent);
+                        if (eResult != ErrorStatus.eOk && eResult != ErrorStatus.eNoReadData)
                         {
                             LogHelper.WriteLog(m_strGetLastETypeFailed + " (" + eResult.ToString() + ")");
                             continue;
                         }
 
                         //没有签出记录，表格为空，不需要自动签入
-                        if (eLastEvent != EventType.EXITING_DUE_TO && eResult != ErrorStatus.ErrorStatus_TableIsEmpty)
+                        if (eLastEvent != EventType.Exit && eResult != ErrorStatus.eNoReadData)
                         {
                             ErrorStatus eResult1 = DbHelper.AutoCheckIn(dtHeadTime);
-                            if (eResult1 != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                            if (eResult1 != ErrorStatus.eOk)
                                 LogHelper.WriteLog(m_strInsertServerStartFailed + " (" + eResult1.ToString() + ")");
                         }
 
-                        ErrorStatus eInsert = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.SERVER_STRAT_ON, dtHeadTime) });
-                        if (eInsert != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                        ErrorStatus eInsert = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.Start, dtHeadTime) });
+                        if (eInsert != ErrorStatus.eOk)
                             LogHelper.WriteLog(m_strInsertServerStartFailed + " (" + eInsert.ToString() + ")");
                     }
                 }
@@ -200,11 +200,11 @@ namespace CydaNor
                     // AutoCheckIn runs before the exit event is inserted. This keeps the exit as
                     // the last LM_LOG event, so the next server start skips its own AutoCheckIn.
                     ErrorStatus eResult1 = DbHelper.AutoCheckIn(dtHeadTime);
-                    if (eResult1 != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                    if (eResult1 != ErrorStatus.eOk)
                         LogHelper.WriteLog(m_strInsertServerStartFailed + " (" + eResult1.ToString() + ")");
 
-                    ErrorStatus eResult = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.EXITING_DUE_TO, dtHeadTime) });
-                    if (eResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                    ErrorStatus eResult = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.Exit, dtHeadTime) });
+                    if (eResult != ErrorStatus.eOk)
                         LogHelper.WriteLog(m_strInsertServerExitFailed + " (" + eResult.ToString() + ")");
                 }
                 else if (strRecord.Contains(m_TIMESTAMP))
@@ -221,12 +221,12 @@ namespace CydaNor
 
                             //保存工作编辑
                             ErrorStatus eUpdateResult = DbHelper.UpdateLogDataToLOG(GetLog_Log_Writer(m_logLog));
-                            if (eUpdateResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                            if (eUpdateResult != ErrorStatus.eOk)
                                 LogHelper.WriteLog(m_strUpdateLOG_LOGFailed + "(" + eUpdateResult.ToString() + ")");
                         }
 
                         ErrorStatus eResult = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.TIMESTAMP, dtHeadTime) });
-                        if (eResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                        if (eResult != ErrorStatus.eOk)
                             LogHelper.WriteLog(m_strInsertTimeStampFailed + " (" + eResult.ToString() + ")");
                     }
                 }
@@ -235,15 +235,15 @@ namespace CydaNor
                 #region Other(CheckOut&CheckIn)
                 else if (strRecord.Contains(m_OUT))
                 {
-                    ErrorStatus eResult = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.CheckOut, dtHeadTime) });
-                    if (eResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                    ErrorStatus eResult = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.Out, dtHeadTime) });
+                    if (eResult != ErrorStatus.eOk)
                         LogHelper.WriteLog(m_strInsertRecords2LM_LOGFailed + " (" + eResult.ToString() + ")");
                 }
                 else if (strRecord.Contains(m_IN) && !strRecord.Contains(m_SHUTDOWN))
                 {
                     // Check-in lines that also contain the shutdown marker are not recorded.
-                    ErrorStatus eResult = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.CheckIn, dtHeadTime) });
-                    if (eResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+                    ErrorStatus eResult = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.In, dtHeadTime) });
+                    if (eResult != ErrorStatus.eOk)
                         LogHelper.WriteLog(m_strInsertRecords2LM_LOGFailed + " (" + eResult.ToString() + ")");
                 }
                 #endregion
@@ -252,7 +252,7 @@ namespace CydaNor
             // Saves LOG_LOG once more after the last line, even when no line changed the date.
             ErrorStatus eSaveResult = DbHelper.UpdateLogDataToLOG(GetLog_Log_Writer(m_logLog));
 
-            if (eSaveResult != ErrorStatus.ErrorStatus_SUCCESSFUL)
+            if (eSaveResult != ErrorStatus.eOk)
                 LogHelper.WriteLog(m_strUpdateLOG_LOGFailed + "(" + eSaveResult.ToString() + ")");
         }     
 
@@ -269,7 +269,7 @@ namespace CydaNor
             string strProductCode = "";
 
             //获取由Datetime和Event确定的数据
-            if (eType == EventType.CheckIn || eType == EventType.CheckOut)
+            if (eType == EventType.In || eType == EventType.Out)
             {
                 // The product is the text between the first and last double quote. User and PC
                 // start two characters after the last quote. Example: `OUT: "ABC" user1@host1`
