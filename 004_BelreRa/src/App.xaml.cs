@@ -99,7 +99,7 @@ namespace BelreRa
                 this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         if (tab_usingDetailContainer.SelectedIndex == 1) //time analysis
-                            FillDataGridData(ENUM_QueryType.USED_TIME_ANALYSIS, this.grd_usingStatusDetails);
+                            FillDataGridData(ENUM_QueryType.ProUsingDetails, this.grd_usingStatusDetails);
                     }));
             }
         }
@@ -123,12 +123,16 @@ namespace BelreRa
 
         private void Btn_tab0_print_Click(object sender, RoutedEventArgs e)
         {
+            // Prints the Current Usage tab as it is shown.
+            System.Windows.Controls.PrintDialog dlg = new System.Windows.Controls.PrintDialog();
+            if (dlg.ShowDialog() == true)
+                dlg.PrintVisual((Visual)this.tab_content.SelectedContent, "Current Usage");
         }
 
         private void Grd_productInfo_BeginningEdit(object sender, System.Windows.Controls.DataGridBeginningEditEventArgs e)
         {
             // Only the owned count and the comment may be edited; every other column is cancelled.
-            if (e.Column.Header.ToString() != "Licenses Owned" &&
+            if (e.Column.Header.ToString() != "Maximum" &&
                 e.Column.Header.ToString() != "Comment")
                 e.Cancel = true;
 
@@ -162,7 +166,7 @@ namespace BelreRa
             if (strModifiedValue != m_strOldValue)
             {
                 CommonHelper.ErrorStatus status = CommonHelper.DbHelper.UpdateProductLicences(str, strModifiedValue, m_iColumnIndex);
-                if (status != CommonHelper.ErrorStatus.OK)
+                if (status != CommonHelper.ErrorStatus.eOk)
                     MessageBox.Show(m_strUpdateProBaseInfoFailed, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
@@ -179,7 +183,7 @@ namespace BelreRa
                     // 6 have no tab behind them.
                     case 0:
                         {
-                            FillDataGridData(ENUM_QueryType.BASIC, this.grd_productInfo, App.env.Oem);
+                            FillDataGridData(ENUM_QueryType.ProLiceces, this.grd_productInfo, App.env.Oem);
                             break;
                         }
                     case 1:
@@ -239,8 +243,8 @@ namespace BelreRa
 
             System.Data.DataTable dt;
             CommonHelper.ErrorStatus status = CommonHelper.DbHelper.QueryDataByQueryType
-                (out dt, ENUM_QueryType.BASIC, App.env.Oem);
-            if (status != CommonHelper.ErrorStatus.OK)
+                (out dt, ENUM_QueryType.ProLiceces, App.env.Oem);
+            if (status != CommonHelper.ErrorStatus.eOk)
             {
                 MessageBox.Show(m_strGetDataFailed, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                 this.tab_content.SelectedIndex = 0;
@@ -258,23 +262,23 @@ namespace BelreRa
                 }
             }
             this.tab_content.SelectedIndex = 0;
-            this.FillDataGridData(ENUM_QueryType.BASIC, this.grd_productInfo, App.env.Oem);
+            this.FillDataGridData(ENUM_QueryType.ProLiceces, this.grd_productInfo, App.env.Oem);
         }
 
         /// <summary>
         /// fill DataGrid data by query type
         /// </summary>
         private void FillDataGridData(ENUM_QueryType eQueryType, System.Windows.Controls.DataGrid dg,
-            CommonHelper.ProductOem eGp = CommonHelper.ProductOem.UNKOWN)
+            CommonHelper.ProductOem eGp = CommonHelper.ProductOem.kInvalid)
         {
-            // Only QUERY_FAILED stops a fill; any other status still binds the result.
+            // Only eInvalidData (a failed query) stops a fill; any other status still binds the result.
             System.Data.DataTable dt = new System.Data.DataTable();
-            CommonHelper.ErrorStatus status = CommonHelper.ErrorStatus.OK;
-            if (eQueryType == ENUM_QueryType.BASIC)
+            CommonHelper.ErrorStatus status = CommonHelper.ErrorStatus.eOk;
+            if (eQueryType == ENUM_QueryType.ProLiceces)
             {
                 status = CommonHelper.DbHelper.QueryDataByQueryType
                 (out dt, eQueryType, eGp);
-                if (status == CommonHelper.ErrorStatus.QUERY_FAILED)
+                if (status == CommonHelper.ErrorStatus.eInvalidData)
                 {
                     MessageBox.Show(m_strGetDataFailed, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
@@ -282,26 +286,26 @@ namespace BelreRa
 
                 dg.ItemsSource = dt.DefaultView;
             }
-            else if (eQueryType == ENUM_QueryType.USING_STATUS_OVERVIEW)
+            else if (eQueryType == ENUM_QueryType.ProUsingStatus)
             {
                 System.Data.DataTable dtProductInfo, dtUsingStatus;
                 status = CommonHelper.DbHelper.QueryDataByQueryType
-                        (out dtProductInfo, ENUM_QueryType.PROUDUCT_INFO, CommonHelper.ProductOem.UNKOWN);
-                if (status == CommonHelper.ErrorStatus.QUERY_FAILED)
+                        (out dtProductInfo, ENUM_QueryType.ProLicenceNotZero, CommonHelper.ProductOem.kInvalid);
+                if (status == CommonHelper.ErrorStatus.eInvalidData)
                 {
                     MessageBox.Show(m_strGetDataFailed, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
                 }
 
                 status = CommonHelper.DbHelper.QueryDataByQueryType
-                        (out dtUsingStatus, ENUM_QueryType.USING_STATUS_OVERVIEW, CommonHelper.ProductOem.UNKOWN);
+                        (out dtUsingStatus, ENUM_QueryType.ProUsingStatus, CommonHelper.ProductOem.kInvalid);
                 // If the usage overview query fails, a product count is tried; a count of zero
                 // shows the product list with no usage merged.
-                if (status == CommonHelper.ErrorStatus.QUERY_FAILED)
+                if (status == CommonHelper.ErrorStatus.eInvalidData)
                 {
                     status = CommonHelper.DbHelper.QueryDataByQueryType
-                            (out dtUsingStatus, ENUM_QueryType.USING_PRODUCT_COUNT, CommonHelper.ProductOem.UNKOWN);
-                    if (status == CommonHelper.ErrorStatus.QUERY_FAILED)
+                            (out dtUsingStatus, ENUM_QueryType.QueryLM_LOGDataCount, CommonHelper.ProductOem.kInvalid);
+                    if (status == CommonHelper.ErrorStatus.eInvalidData)
                     {
                         MessageBox.Show(m_strGetDataFailed, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                         return;
@@ -326,12 +330,12 @@ namespace BelreRa
                 }
                 dg.ItemsSource = dtProductInfo.DefaultView;
             }
-            else if (eQueryType == ENUM_QueryType.USED_TIME_ANALYSIS)
+            else if (eQueryType == ENUM_QueryType.ProUsingDetails)
             {
                 System.Data.DataTable dtChildDateTime, dtProductInfo;
                 status = CommonHelper.DbHelper.QueryDataByQueryType
-                        (out dtProductInfo, ENUM_QueryType.USED_TIME_ANALYSIS, CommonHelper.ProductOem.UNKOWN);
-                if (status == CommonHelper.ErrorStatus.QUERY_FAILED)
+                        (out dtProductInfo, ENUM_QueryType.ProUsingDetails, CommonHelper.ProductOem.kInvalid);
+                if (status == CommonHelper.ErrorStatus.eInvalidData)
                 {
                     MessageBox.Show(m_strGetDataFailed, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
@@ -342,10 +346,10 @@ namespace BelreRa
                     string strproductversin = dtProductInfo.Rows[i][1].ToString();
 
                     status = CommonHelper.DbHelper.QueryDataByQueryType
-                        (out dtChildDateTime, ENUM_QueryType.LATEST_START_DATETIME, CommonHelper.ProductOem.UNKOWN, strid, strproductversin);
+                        (out dtChildDateTime, ENUM_QueryType.QueryLastLogtime, CommonHelper.ProductOem.kInvalid, strid, strproductversin);
                     // Products whose start time query fails or returns nothing are skipped and
                     // keep their row as it is.
-                    if (status == CommonHelper.ErrorStatus.QUERY_FAILED || dtChildDateTime.Rows.Count == 0)
+                    if (status == CommonHelper.ErrorStatus.eInvalidData || dtChildDateTime.Rows.Count == 0)
                         continue;
 
                     DateTime compare;
@@ -376,8 +380,8 @@ namespace BelreRa
 
         private void UpdateUsingStatusData()
         {
-            FillDataGridData(ENUM_QueryType.USING_STATUS_OVERVIEW, this.grd_usingStatusOverview);
-            FillDataGridData(ENUM_QueryType.USED_TIME_ANALYSIS, this.grd_usingStatusDetails);
+            FillDataGridData(ENUM_QueryType.ProUsingStatus, this.grd_usingStatusOverview);
+            FillDataGridData(ENUM_QueryType.ProUsingDetails, this.grd_usingStatusDetails);
 
             // The chart scale is the highest owned count among the charted products; products
             // whose lookup fails are skipped after a message box.
@@ -390,8 +394,8 @@ namespace BelreRa
             foreach(KeyValuePair<string, List<Charts.CLineData>> kvp in dicData)
             {
                 string strID = kvp.Key;
-                status = CommonHelper.DbHelper.SelectProductLicences(strID, ref iNode);
-                if (status != CommonHelper.ErrorStatus.OK)
+                status = CommonHelper.DbHelper.SelectProductLicences(strID, out iNode);
+                if (status != CommonHelper.ErrorStatus.eOk)
                 {
                     MessageBox.Show(status.ToString());
                     continue;
