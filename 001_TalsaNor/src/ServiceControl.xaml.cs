@@ -14,6 +14,7 @@ namespace TalsaNor
     {
         // Built here, after App.OnStartup has set App.env for DisplayServiceStatus's static texts.
         private DisplayServiceStatus m_status = new DisplayServiceStatus();
+        private ServiceController m_controller = new ServiceController(DisplayServiceStatus.m_serviceDisplayName);
         private GLMServiceSettings m_setting;
         private DispatcherTimer m_timer;
 
@@ -33,42 +34,38 @@ namespace TalsaNor
 
         private void RefreshStatus()
         {
-            using (ServiceController controller = new ServiceController(DisplayServiceStatus.m_serviceDisplayName))
+            // Refresh drops the cached status, so Status asks the service manager again.
+            m_controller.Refresh();
+            try
             {
-                try
-                {
-                    m_status.RefreshServiceStatus(controller.Status);
-                }
-                catch (InvalidOperationException)
-                {
-                    // Status throws when no service of that name is installed.
-                    m_status.RefreshServiceStatus(ServiceControllerStatus.Stopped, false);
-                }
+                m_status.RefreshServiceStatus(m_controller.Status);
+            }
+            catch (InvalidOperationException)
+            {
+                // Status throws when no service of that name is installed.
+                m_status.RefreshServiceStatus(ServiceControllerStatus.Stopped, false);
             }
         }
 
         private void Btn_start_Click(object sender, RoutedEventArgs e)
         {
-            ControlService(controller => controller.Start());
+            ControlService(m_controller.Start);
         }
 
         private void Btn_stop_Click(object sender, RoutedEventArgs e)
         {
-            ControlService(controller => controller.Stop());
+            ControlService(m_controller.Stop);
         }
 
-        private void ControlService(Action<ServiceController> action)
+        private void ControlService(Action action)
         {
-            using (ServiceController controller = new ServiceController(DisplayServiceStatus.m_serviceDisplayName))
+            try
             {
-                try
-                {
-                    action(controller);
-                }
-                catch (InvalidOperationException ex)
-                {
-                    MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                }
+                action();
+            }
+            catch (InvalidOperationException ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             RefreshStatus();
         }
