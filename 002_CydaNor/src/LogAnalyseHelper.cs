@@ -353,7 +353,13 @@ namespace CydaNor
                 // at the saved offset.
                 logFile.Seek(logData.LINES, SeekOrigin.Begin);
 
-                using (StreamReader reader = new StreamReader(logFile))
+                // Only whole lines are read: what follows the last line break (a line the server
+                // is still writing) stays for the next pass.
+                byte[] newData = new byte[logFile.Length - logData.LINES];
+                Array.Resize(ref newData, logFile.Read(newData, 0, newData.Length));
+                int iWholeLines = Array.LastIndexOf(newData, (byte)'\n') + 1;
+
+                using (StreamReader reader = new StreamReader(new MemoryStream(newData, 0, iWholeLines)))
                 {
                     Regex timeReg = new Regex(m_strTimeFilterReg);
 
@@ -371,7 +377,7 @@ namespace CydaNor
 
                     // Convert.ToInt32 throws for files longer than int.MaxValue bytes. That
                     // exception lands in the catch below with LINES not updated.
-                    logData.LINES = Convert.ToInt32(logFile.Length);
+                    logData.LINES = Convert.ToInt32(logData.LINES + (long)iWholeLines);
 
                 }
 

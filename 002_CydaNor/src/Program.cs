@@ -42,9 +42,9 @@ namespace CydaNor
                     }
                     catch(Exception ex)
                     {
-                        // The message is kept only in a local, so the process exits the same way
-                        // whether the install worked or failed.
-                        string strMsg = ex.Message;
+                        // A failed install is reported and ends the process with exit code 1.
+                        Console.Error.WriteLine(ex.Message);
+                        Environment.ExitCode = 1;
                     }   
                 }
                 else if (args[0].ToLower() == "/u" || args[0].ToLower() == "-u")
@@ -62,7 +62,8 @@ namespace CydaNor
                     }
                     catch (Exception ex)
                     {
-                        string strMsg = ex.Message;
+                        Console.Error.WriteLine(ex.Message);
+                        Environment.ExitCode = 1;
                     }                   
                 }
 

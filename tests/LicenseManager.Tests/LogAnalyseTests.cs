@@ -55,6 +55,19 @@ namespace LicenseManager.Tests
             Assert.Equal("12/14/2026", m_db.Rows("SELECT LASTDAY FROM LOG_LOG")[0][0]);
         }
 
+        [Fact]
+        public void ALineStillBeingWrittenIsReadWhenItIsWhole()
+        {
+            m_db.Analyse(Start);
+            File.AppendAllText(m_db.LogPath, " 9:10:00 (gstarlms) OUT: \"RENVEVEL1_20");
+            CydaNor.LogAnalyseHelper.AnalyseData(m_db.LogPath);
+            m_db.Analyse("24_x\" alice@pc1");
+
+            string[][] rows = Events();
+            Assert.Equal(new[] { "Start", "Out" }, System.Array.ConvertAll(rows, r => r[0]));
+            Assert.Equal(new[] { "DalveraCAD PRO", "alice@pc1" }, new[] { rows[1][2], rows[1][3] });
+        }
+
         [Theory]
         [InlineData("10:00:00 (lmgrd) EXITING DUE TO SIGNAL 15", "Exit")]
         [InlineData("10:00:00 (lmgrd) FlexNet Licensing (v11.16.2.0 build 242433 x64_n6) started on lmhost (IBM PC) (12/13/2026)", "Start")]
