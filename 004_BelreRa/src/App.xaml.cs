@@ -146,6 +146,10 @@ namespace BelreRa
 
         private void Grd_productInfo_CellEditEnding(object sender, System.Windows.Controls.DataGridCellEditEndingEventArgs e)
         {
+            // An edit cancelled with Escape keeps the old value and writes nothing.
+            if (e.EditAction == System.Windows.Controls.DataGridEditAction.Cancel)
+                return;
+
             System.Data.DataRowView dr = this.grd_productInfo.SelectedItem as System.Data.DataRowView;
             // The first column holds the product key passed to the update.
             string str = dr.Row.ItemArray[0].ToString();
@@ -369,9 +373,9 @@ namespace BelreRa
                     }
                     else
                     {
-                        // An unparsable start time stops the loop, so later rows get no elapsed
-                        // time.
-                        break;
+                        // A row with an unparsable start time gets no elapsed time; the loop
+                        // goes on with the next product.
+                        continue;
                     }
                 }
                 dg.ItemsSource = dtProductInfo.DefaultView;
