@@ -50,6 +50,25 @@ namespace LicenseManager.Tests
         }
 
         [Fact]
+        public void EachProductShowsItsOwnCountAndTheChartOnlyTheEditionsProducts()
+        {
+            DbHelper.UpdateProductLicences("DalveraCAD PRO", "3", 1);
+            DbHelper.UpdateProductLicences("DalveraCAD STD", "5", 1);
+            DbHelper.UpdateProductLicences("QUAVIREL PRO", "7", 1);
+            m_db.Analyse(" 9:00:00 (lmgrd) FlexNet Licensing (v11.16.2.0 build 242433 x64_n6) started on lmhost (IBM PC) (12/13/2026)",
+                " 9:10:00 (gstarlms) OUT: \"RENVEVEL1_2024_x\" alice@pc1",
+                " 9:20:00 (gstarlms) OUT: \"RENVEVEL2_2024_x\" bob@pc2");
+
+            DataTable dt;
+            DbHelper.QueryDataByQueryType(out dt, ENUM_QueryType.ProUsingStatus);
+            Assert.Equal("5", dt.Select("ProductName = 'DalveraCAD STD'")[0]["Maximum"].ToString());
+
+            Dictionary<string, List<CLineData>> chart;
+            DbHelper.GetStepChartsData(ProductOem.GCAD, out chart);
+            Assert.Equal(new[] { "DalveraCAD PRO", "DalveraCAD STD" }, chart.Keys.OrderBy(k => k).ToArray());
+        }
+
+        [Fact]
         public void AnOwnedCountForAnUnknownProductIsRefused()
         {
             Assert.Equal(ErrorStatus.eInvalidData, DbHelper.UpdateProductLicences("No Such Product", "3", 1));

@@ -297,8 +297,9 @@ namespace GarvaLor
             S_conn.Open();
             SQLiteCommand sqlCmd = new SQLiteCommand(S_conn);
 
-            sqlCmd.CommandText = String.Format("select PRODUCT from {0} where LICENCE<>0",
-                TableNames.PRODUCTLIST.ToString(), oem.ToString());
+            sqlCmd.CommandText = String.Format("select PRODUCT from {0} where LICENCE<>0 and PROGROUP = @oem",
+                TableNames.PRODUCTLIST.ToString());
+            sqlCmd.Parameters.AddWithValue("@oem", oem.ToString());
             SQLiteDataReader r = sqlCmd.ExecuteReader();
             while (r.Read())
             {
@@ -474,7 +475,7 @@ namespace GarvaLor
                     case ENUM_QueryType.ProUsingStatus:
                         SCmd.CommandText = string.Format(@"SELECT productname AS 'ProductName', ifnull(sum([using]/[using]),'0') AS 'Using',licence AS 'Maximum'
 							FROM (SELECT productname,sum(counter) AS 'using',
-							(SELECT licence FROM productlist WHERE licence > 0 GROUP BY product) AS 'licence'
+							(SELECT licence FROM productlist WHERE licence > 0 AND product = productname) AS 'licence'
 							FROM (SELECT * FROM lm_log LIMIT (SELECT max(logkey) FROM lm_log WHERE event = 'Start'),-1) GROUP BY userpc,productname HAVING sum(counter) >= 0 AND productname != '') GROUP BY productname;");
                         break;
                     case ENUM_QueryType.ProUsingDetails:
