@@ -33,6 +33,19 @@ namespace LicenseManager.Tests
         }
 
         [Fact]
+        public void ColumnTextIsReadBackAsThePropertysType()
+        {
+            GarvaLor.LOG_LOG row = new GarvaLor.LOG_LOG();
+
+            Assert.Equal((short)1, row.S2Type(typeof(short), "1"));
+            Assert.Equal(5000000000L, row.S2Type(typeof(long), "5000000000"));
+            Assert.Equal(true, row.S2Type(typeof(bool), "True"));
+            Assert.Equal(7, row.S2Type(typeof(int?), "7"));
+            Assert.Null(row.S2Type(typeof(int?), ""));
+            Assert.Null(row.S2Type(typeof(System.DateTime?), ""));
+        }
+
+        [Fact]
         public void ASecondPassReadsOnlyWhatWasAppended()
         {
             m_db.Analyse(Start, " 9:10:00 (gstarlms) OUT: \"RENVEVEL1_2024_x\" alice@pc1");

@@ -18,6 +18,7 @@ namespace GarvaLor
             IsKey = isKey;
             NotIsNull = notIsNull;
             AutoIncrement = autoIncrement;
+            UniqueIndex = uniqueIndex;
         }
 
         public bool IsKey { get; }
@@ -27,8 +28,8 @@ namespace GarvaLor
 
         /// <summary>
         /// Builds the constraint suffix that follows the column type, always in the order NOT NULL,
-        /// PRIMARY KEY, AUTOINCREMENT. For example, notIsNull and autoIncrement on a key gives "
-        /// NOT NULL PRIMARY KEY AUTOINCREMENT".
+        /// PRIMARY KEY, AUTOINCREMENT, UNIQUE. For example, notIsNull and autoIncrement on a key
+        /// gives " NOT NULL PRIMARY KEY AUTOINCREMENT".
         /// </summary>
         public string GetSqlStr()
         {
@@ -36,10 +37,11 @@ namespace GarvaLor
 
             // Each part carries its own leading space, so an attribute with every flag false
             // yields an empty string and the column text stays "NAME TYPE".
-            strb.AppendFormat("{0}{1}{2}",
+            strb.AppendFormat("{0}{1}{2}{3}",
                 NotIsNull ? " NOT NULL" : string.Empty,
                 IsKey ? " PRIMARY KEY" : string.Empty,
-                AutoIncrement ? " AUTOINCREMENT" : string.Empty
+                AutoIncrement ? " AUTOINCREMENT" : string.Empty,
+                UniqueIndex ? " UNIQUE" : string.Empty
                 );
 
             return strb.ToString();
@@ -156,13 +158,17 @@ namespace GarvaLor
         }
 
         /// <summary>
-        /// Reverses S(object). Any type not listed, including int? and nullable DateTime, is
-        /// assigned back as the raw string.
+        /// Reverses S(object). An empty string (a DB NULL) gives null for a nullable type; any type
+        /// not listed is assigned back as the raw string.
         /// </summary>
         public object S2Type(Type type, string str)
         {
+            if (Nullable.GetUnderlyingType(type) != null)
+                return str == string.Empty ? null : S2Type(Nullable.GetUnderlyingType(type), str);
             if (type == typeof(int))
                 return S2Int(str);
+            else if (type == typeof(short) || type == typeof(long) || type == typeof(bool))
+                return Convert.ChangeType(str, type);
             else if (type == typeof(DateTime))
                 return S2Time(str);
             else if (type == typeof(TimeSpan))
@@ -225,8 +231,9 @@ namespace GarvaLor
                     for (int i = 0; i < Props.Length; i++)
                     {
                         var info = Props[i];
-                        // A DB NULL comes back as DBNull, whose ToString is empty. An empty string
-                        // makes S2Int and S2Time throw.
+                        // A DB NULL comes back as DBNull, whose ToString is empty. S2Type turns an
+                        // empty string into null for a nullable property; for an int or a DateTime
+                        // property it throws.
                         object value = reader.GetValue(i);
                         value = S2Type(info.PropertyType, value.ToString());
                         info.SetValue(this, value, null);
