@@ -124,6 +124,8 @@ namespace GarvaLor
         /// <returns>Connected return true,other return false</returns>
         public static bool Connect(IPAddress ipAdr, int iPort)
         {
+            if (m_skt != null)
+                m_skt.Close();
             m_skt = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             IPEndPoint ipEdd = new IPEndPoint(ipAdr, iPort);
 
@@ -138,9 +140,10 @@ namespace GarvaLor
             IAsyncResult waitObj = connectToDel.BeginInvoke(ipEdd, m_skt, null, null);
             if (!waitObj.AsyncWaitHandle.WaitOne(2000, false))
             {
+                m_skt.Close();
                 return false;
             }
-            return true;
+            return m_skt.Connected;
         }
 
         private static void ConnectWithDelegate(IPEndPoint ipep, Socket sock)
@@ -212,7 +215,7 @@ namespace GarvaLor
             {
                 while ((iSize = m_skt.Receive(arrRecBytes)) > 0)
                 {
-                    int iArrLen = iSize < arrRecBytes.Length ? iSize + 1 : iSize;
+                    int iArrLen = iSize;
                     Thread.Sleep(500);
                     for (int i = 0; i < iArrLen; i++)
                     {
@@ -224,6 +227,7 @@ namespace GarvaLor
                     }
                 }
                 DataSyncStruct stuObj = ConvertBytes2Object<DataSyncStruct>(lisByte.ToArray());
+                m_skt.Close();
 
                 m_txtInfo.Dispatcher.Invoke(new Action(() =>
                 {
@@ -354,6 +358,7 @@ namespace GarvaLor
             }));
             m_window.Dispatcher.Invoke(new Action(() =>
             {
+                m_btn.IsEnabled = true;
                 m_window.Visibility = Visibility.Visible;
             }));
         }
