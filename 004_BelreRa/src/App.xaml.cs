@@ -304,7 +304,7 @@ namespace BelreRa
                 status = CommonHelper.DbHelper.QueryDataByQueryType
                         (out dtUsingStatus, ENUM_QueryType.ProUsingStatus, CommonHelper.ProductOem.kInvalid);
                 // If the usage overview query fails, a product count is tried; a count of zero
-                // shows the product list with no usage merged.
+                // shows the product list with no usage merged, any other count reports the failure.
                 if (status == CommonHelper.ErrorStatus.eInvalidData)
                 {
                     status = CommonHelper.DbHelper.QueryDataByQueryType
@@ -320,6 +320,8 @@ namespace BelreRa
                         dg.ItemsSource = dtProductInfo.DefaultView;
                         return;
                     }
+                    MessageBox.Show(m_strGetDataFailed, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
                 }
 
                 // Copies each product's usage into column 1 of the product list, matching on

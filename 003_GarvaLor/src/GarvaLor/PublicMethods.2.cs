@@ -40,8 +40,8 @@ namespace GarvaLor
         {
             if (!File.Exists(szConfigPath))
             {
-                string szFolder = szConfigPath.Remove(szConfigPath.LastIndexOf('\\'));
-                if (!Directory.Exists(szFolder))
+                string szFolder = szConfigPath.Remove(Math.Max(szConfigPath.LastIndexOf('\\'), 0));
+                if (szFolder != string.Empty && !Directory.Exists(szFolder))
                     Directory.CreateDirectory(szFolder);
                 T obj = new T();
                 XmlHelper.Object2Xml(szConfigPath, obj);

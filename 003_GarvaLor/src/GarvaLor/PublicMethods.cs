@@ -50,8 +50,7 @@ namespace GarvaLor
                 }
                 DataTable dtData;
                 // When the usage-status query fails, the row count of the log table decides
-                // between showing an empty table and going on. If the count is nonzero, the loop
-                // below runs on dtData as the failed query left it.
+                // between showing an empty table and reporting the failure.
                 if (DbHelper.QueryDataByQueryType(out dtData, ENUM_QueryType.ProUsingStatus) == ErrorStatus.eInvalidData)
                 {
                     if (DbHelper.QueryDataByQueryType(out dtData, ENUM_QueryType.QueryLM_LOGDataCount) == ErrorStatus.eInvalidData)
@@ -65,6 +64,8 @@ namespace GarvaLor
                         dg.ItemsSource = dtAll.DefaultView;
                         return;
                     }
+                    MessageBox.Show(m_strGetDataFailed, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
 
                 // Column 0 holds the product name and is used as the join key. Column 1 of the
@@ -115,10 +116,9 @@ namespace GarvaLor
                         continue;
 
                     DateTime lasttime;
-                    // An unparsable time stops filling for all remaining users, not just this one;
-                    // rows already filled are kept.
+                    // A user whose time cannot be parsed is skipped; the other users are filled.
                     if (!DateTime.TryParse(dtLast.Rows[0][0].ToString(), out lasttime))
-                        break;
+                        continue;
                     TimeSpan ts = DateTime.Now - lasttime;
 
 
