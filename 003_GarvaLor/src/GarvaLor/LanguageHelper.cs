@@ -41,7 +41,15 @@ namespace GarvaLor
             reader.DtdProcessing = DtdProcessing.Prohibit;
             XmlReaderSettings settings = new XmlReaderSettings();
             XmlReader xml = XmlReader.Create(reader, settings);
-            ResourceDictionary dictionary = XamlReader.Load(xml) as ResourceDictionary;
+            ResourceDictionary dictionary;
+            try
+            {
+                dictionary = XamlReader.Load(xml) as ResourceDictionary;
+            }
+            finally
+            {
+                reader.Close();
+            }
             if (dictionary == null)
             {
                 return null;

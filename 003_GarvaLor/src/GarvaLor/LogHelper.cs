@@ -34,10 +34,12 @@ namespace GarvaLor
 
             try
             {
-                FileStream fileStream = new FileStream(strLogPath, FileMode.Append);
-                fileStream.Write(bytesLogTemp, 0, bytesLogTemp.Length);
-                fileStream.Flush();
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(strLogPath, FileMode.Append))
+                {
+                    fileStream.Write(bytesLogTemp, 0, bytesLogTemp.Length);
+                    fileStream.Flush();
+                    fileStream.Close();
+                }
             }
             catch (Exception erro)
             {

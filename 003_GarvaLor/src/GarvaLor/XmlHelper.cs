@@ -33,9 +33,10 @@ namespace GarvaLor
         /// </summary>
         public static bool Object2Xml(string xmlSavePath, object obj)
         {
+            System.IO.FileStream fs = null;
             try
             {
-                System.IO.FileStream fs = new System.IO.FileStream(xmlSavePath, FileMode.Create, FileAccess.ReadWrite);
+                fs = new System.IO.FileStream(xmlSavePath, FileMode.Create, FileAccess.ReadWrite);
                 XmlSerializer xmldes = new XmlSerializer(obj.GetType());
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true;
@@ -55,6 +56,8 @@ namespace GarvaLor
             }
             catch (Exception erro)
             {
+                if (fs != null)
+                    fs.Close();
                 LogHelper.WriteLog(erro.Message);
                 return false;
             }
