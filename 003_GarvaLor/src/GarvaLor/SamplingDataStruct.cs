@@ -357,11 +357,14 @@ namespace GarvaLor
                                 }
 
                                 DateTime dtDate = Convert.ToDateTime(szDate);
-                                foreach (double val in curDic[szDate])
+                                // For a day in a limited time frame only the frame's hours are
+                                // taken, the same hours that dDaySpan counts.
+                                foreach (double val in filter.StatUnits == ChartFilter.eTimeUnits.Day && !filter.IsAllDay ? curDic[szDate].Skip(filter.SpecifiedTimeFrame.StartTime.Hours).Take((int)dDaySpan) : curDic[szDate])
                                 {
                                     if (filter.StatMethod == ChartFilter.eStatMethod.Avg)
                                     {
-                                        dSum += val;
+                                        // A slot still at -1 has no reading and counts as 0.
+                                        dSum += Math.Max(val, 0);
                                     }
                                     else
                                     {
@@ -370,8 +373,7 @@ namespace GarvaLor
                                 }
 
                                 // A zero sum is not divided, so a divisor of 0 is never reached
-                                // for an all-zero list. Slots still at -1 are added into the sum
-                                // as they are.
+                                // for an all-zero list.
                                 if (filter.StatMethod == ChartFilter.eStatMethod.Avg && dSum != 0)
                                 {
                                     dSum /= dDaySpan;
@@ -408,7 +410,7 @@ namespace GarvaLor
                                     {
                                         if (filter.StatMethod == ChartFilter.eStatMethod.Avg)
                                         {
-                                            dSum += val;
+                                            dSum += Math.Max(val, 0);
                                         }
                                         else
                                         {
