@@ -225,7 +225,8 @@ namespace Charts {
             this.GetClientRect(out rectClient);
             // Starts one pixel outside the bitmap so no edge row or column is left unfilled.
             System.Drawing.RectangleF rectFillBackground = new System.Drawing.RectangleF(-1, -1, rectClient.Width + 1, rectClient.Height + 1);
-            graphics.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.White), rectFillBackground);
+            using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.White))
+                graphics.FillRectangle(brush, rectFillBackground);
         }
 
         protected void DrawAxis(System.Drawing.Graphics graphics) {
@@ -242,6 +243,7 @@ namespace Charts {
             System.Drawing.Point p4 = p2;
             graphics.DrawLine(penAxis, p1, p2);
             graphics.DrawLine(penAxis, p3, p4);
+            penAxis.Dispose();
         }
 
         protected void DrawYRulers(System.Drawing.Graphics graphics) {
@@ -303,6 +305,9 @@ namespace Charts {
             this.GetXRulerMaxValue(out this.m_maxXRulerValue);
             System.Drawing.RectangleF rectChart;
             this.GetChartRect(out rectChart);
+            // A chart narrower than its margins has no ruler, and no step could ever exceed 60 px.
+            if (rectChart.Width <= 0)
+                return;
             double unitvalue = rectChart.Width / 100;
             int inc = 0;
             int i = 0;
@@ -375,7 +380,8 @@ namespace Charts {
                 else {
                     dbValue = 0;
                 }
-                double dbRealW = dbValue / this.m_maxXRulerValue * rectChart.Width;
+                // With every row at zero there is no scale, and each bar is drawn at zero length.
+                double dbRealW = this.m_maxXRulerValue == 0 ? 0 : dbValue / this.m_maxXRulerValue * rectChart.Width;
                 HorColumnChartsItem item = new HorColumnChartsItem(
                     graphics,
                     this.m_data[i],

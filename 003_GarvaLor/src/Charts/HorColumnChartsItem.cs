@@ -131,6 +131,9 @@ namespace Charts
             rbRegion.Intersect(chartsRectBigger);
             if (!rbRegion.IsEmpty(m_graphics))
                 m_graphics.FillRegion(rbBrush, rbRegion);
+
+            tbBrush.Dispose(); gp.Dispose(); tbRegion.Dispose();
+            rbBrush.Dispose(); rightPath.Dispose(); rbRegion.Dispose();
         }
         
         #endregion
@@ -221,7 +224,7 @@ namespace Charts
             if (DrawStyle == ChartStyle.Stack)
             {
                 //长度 = 块数值 / 总数值 * 可以绘制的长度
-                var length = Data.Value[currentIndex].Value / blockValueSum * DrawLength;
+                var length = blockValueSum == 0 ? 0 : Data.Value[currentIndex].Value / blockValueSum * DrawLength;
  
                 //当值为0是，赋值为1，否则会为照成图形滤失
                 if (Math.Abs(length)<= 0.000001)
@@ -260,7 +263,7 @@ namespace Charts
                 if (DrawStyle == ChartStyle.Juxtaposition)
                 {
                     //长度 = 块数值 / 最大数值 * 可以绘制的长度
-                    var length = Data.Value[currentIndex].Value / blockValueMax * DrawLength;
+                    var length = blockValueMax == 0 ? 0 : Data.Value[currentIndex].Value / blockValueMax * DrawLength;
 
                     //当值为0是，赋值为1，否则会为照成图形滤失
                     if (Math.Abs(length) <= 1)
@@ -293,6 +296,8 @@ namespace Charts
                     currentIndex--;
                 }
             }
+
+            blockBrush.Dispose();
         }
 
         /// <summary>

@@ -425,7 +425,8 @@ namespace Charts
             // Starts at -1 and spans one pixel more, so the fill reaches the bitmap's edge pixels
             // on every side.
             var rect = new RectangleF(-1, -1, rectClient.Width + 1, rectClient.Height + 1);
-            graphics.FillRectangle(new System.Drawing.SolidBrush(DColor.White), rect);
+            using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(DColor.White))
+                graphics.FillRectangle(brush, rect);
         }
 
         private void GetClientRect(out Rectangle rectClient)
@@ -610,7 +611,8 @@ namespace Charts
             // Graphics and Bitmap are released before Unlock hands the buffer back to WPF.
             graphics.Dispose();
             memBitmap.Dispose();
-            bitmap.AddDirtyRect(new System.Windows.Int32Rect(rectClient.Left, rectClient.Top, rectClient.Width, rectClient.Height));
+            // The dirty rectangle is in bitmap coordinates, so it starts at 0,0 whatever the Margin.
+            bitmap.AddDirtyRect(new System.Windows.Int32Rect(0, 0, rectClient.Width, rectClient.Height));
             bitmap.Unlock();
         }
 
@@ -628,6 +630,7 @@ namespace Charts
             m_popup.IsOpen = false;
             m_highlightedIndex = -1;
             UpdateLayout();
+            InvalidateVisual();
         }
 
         private void UserControl_MouseMove(object sender, MouseEventArgs e)
@@ -638,12 +641,13 @@ namespace Charts
                 Point p = Mouse.GetPosition(this);
 
                 int itemIndex = m_pieChart.FindPieSliceUnderPoint(new PointF((float)p.X,(float)p.Y));
-                // Layout is refreshed only when the slice under the cursor changes. -1 is treated
+                // The chart is redrawn only when the slice under the cursor changes. -1 is treated
                 // as no slice.
                 if (itemIndex != m_highlightedIndex)
                 {
                     m_highlightedIndex = itemIndex;
                     UpdateLayout();
+                    InvalidateVisual();
                 }
                 if (m_highlightedIndex != -1)
                 {
