@@ -4,6 +4,7 @@ using System.Data;
 using System.Net;
 using System.Net.Sockets;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using System.Windows.Controls;
@@ -105,12 +106,30 @@ namespace GarvaLor
         public static T ConvertBytes2Object<T>(byte[] buff) where T : class
         {
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SyncDataBinder();
             //定义一个内存流
             MemoryStream ms = new MemoryStream(buff);
             //设置头
             ms.Position = 0;
             //返回对象
             return (T)formatter.Deserialize(ms);
+        }
+
+        /// <summary>
+        /// Lets the formatter make only the types that a DataSyncStruct holds, so the bytes
+        /// received from the server cannot name any other type.
+        /// </summary>
+        private class SyncDataBinder : SerializationBinder
+        {
+            private static readonly Type[] m_types = { typeof(DataSyncStruct), typeof(ProductDetail), typeof(List<ProductDetail>), typeof(List<string>) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (Array.IndexOf(m_types, type) < 0)
+                    throw new SerializationException(typeName);
+                return type;
+            }
         }
         #endregion
 
