@@ -166,8 +166,11 @@ namespace PageCtrl
         /// <param name="style">eProjPage枚举类型数据</param>
         protected void DrawCtrlByStyle(GarvaLor.ProjectPage style)
         {
-            // The three setting rows are reset before the switch, so a new style does not keep
-            // rows from the previous one.
+            // The three setting rows and both groups are reset before the switch, so a new style
+            // does not keep rows or hidden groups from the previous one.
+            this.Group_Setting.Visibility = Visibility.Visible;
+            this.Group_UserFilter.Visibility = Visibility.Visible;
+            Grid.SetColumn(this.Group_UserFilter, 2);
             grd_statMethod.Visibility = Visibility.Collapsed;
             grd_usageTrend_statUnit.Visibility = Visibility.Collapsed;
             grd_outputMode.Visibility = Visibility.Collapsed;

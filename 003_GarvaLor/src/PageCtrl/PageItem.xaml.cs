@@ -423,6 +423,8 @@ namespace PageCtrl
                     // match wins.
                     start2EndDateList.ForEach(date =>
                     {
+                        // Each period is filled unless a point below matches it.
+                        bFillEmpty = true;
                         for (int i = 0; i < chartData[key].Count; i++)
                         {
                             //找到起始时间和结束时间，填充该时间点上的数值
@@ -582,9 +584,14 @@ namespace PageCtrl
             
             List<GarvaLor.ChartDataForList> itemList = this.dtGrd_sumByDate.ItemsSource as List<GarvaLor.ChartDataForList>;
 
-            // A sorted copy: the first row is the minimum and the last row is the maximum. At
-            // least one row is needed.
+            // A sorted copy: the first row is the minimum and the last row is the maximum. With no
+            // rows there are no statistics.
             itemList = itemList.OrderBy(x => x.Usage).ToList();
+            if (itemList.Count == 0)
+            {
+                this.dtGrd_statistics.ItemsSource = null;
+                return;
+            }
 
             double dTotal = 0;
             itemList.ForEach(data => { dTotal += data.Usage; });

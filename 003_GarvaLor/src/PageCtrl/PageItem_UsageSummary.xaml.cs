@@ -163,10 +163,10 @@ namespace PageCtrl
             var resultData = new Dictionary<string, TimeSpan>();
             string szFormat = "yyyy-MM-dd";
             List<string> startToEnd = new List<string>();
-            // The span is rounded to whole days and the loop is inclusive, so both ends are
-            // listed: a start at midnight and an end two days later give iTotalDate 2 and three
+            // The span counts calendar days and the loop is inclusive, so both ends are listed: a
+            // start at midnight and an end two days later, at any hour, give iTotalDate 2 and three
             // date strings. An end before the start leaves the list empty.
-            int iTotalDate = (int)Math.Round((ctrl_Filter.FilterObject.EndTime - ctrl_Filter.FilterObject.StartTime).TotalDays, 0);
+            int iTotalDate = (int)(ctrl_Filter.FilterObject.EndTime.Date - ctrl_Filter.FilterObject.StartTime.Date).TotalDays;
 
             //fill all date in the filter range
             for (int index = 0; index <= iTotalDate; index++)
@@ -213,6 +213,7 @@ namespace PageCtrl
                     {
                         // Clearing the dictionary makes a later DisplayData call from the combo
                         // set the grid to null.
+                        dtGrd_sumByDate.ItemsSource = null;
                         m_failedDataDic?.Clear();
                         return;
                     }

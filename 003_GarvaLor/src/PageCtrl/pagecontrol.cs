@@ -490,10 +490,9 @@ namespace PageCtrl
             dataDic = new Dictionary<string, List<UsageData>>();
             Dictionary<string, List<UsageData>> dataDicTemp = new Dictionary<string, List<UsageData>>();
             var start2EndDateList = new List<string>();
-            // Rounded whole days between the filter bounds; the loop below includes both ends.
-            // Example: start 1 Mar 00:00, end 3 Mar 18:00 gives 2.75, rounded to 3, so 1 to 4 Mar
-            // are listed. Math.Round rounds halves to even, so 2.5 becomes 2.
-            int nDateDays = (int)(Math.Round((ctrl_filter.FilterObject.EndTime - ctrl_filter.FilterObject.StartTime).TotalDays, 0));
+            // Calendar days between the filter bounds; the loop below includes both ends.
+            // Example: start 1 Mar 00:00, end 3 Mar 23:59 gives 2, so 1 to 3 Mar are listed.
+            int nDateDays = (int)(ctrl_filter.FilterObject.EndTime.Date - ctrl_filter.FilterObject.StartTime.Date).TotalDays;
             for (int i = 0; i <= nDateDays; i++)
             {
                 start2EndDateList.Add(ctrl_filter.FilterObject.StartTime.AddDays(i).ToString("yyyy-MM-dd"));
@@ -661,7 +660,7 @@ namespace PageCtrl
 }
 namespace PageCtrl
 {
-    internal class DataTrendMonth : DataBase
+    internal class DataTrendMonth : DataTrendBase
     {
         public int Month_1 { get; set; }
         public int Month_2 { get; set; }
@@ -679,7 +678,7 @@ namespace PageCtrl
 }
 namespace PageCtrl
 {
-    internal class DataTrendDay : DataBase
+    internal class DataTrendDay : DataTrendBase
     {
         public int Day_1 { get; set; }
         public int Day_2 { get; set; }
@@ -693,7 +692,7 @@ namespace PageCtrl
         public int Day_10 { get; set; }
         public int Day_11 { get; set; }
         public int Day_12 { get; set; }
-        public int Day_l3 { get; set; }
+        public int Day_13 { get; set; }
         public int Day_14 { get; set; }
         public int Day_15 { get; set; }
         public int Day_16 { get; set; }
