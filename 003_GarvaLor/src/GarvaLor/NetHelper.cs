@@ -240,7 +240,9 @@ namespace GarvaLor
                     {
                         lisByte.Add(arrRecBytes[i]);
                     }
-                    if (iSize < arrRecBytes.Length)
+                    // A short read ends the message only when nothing more has arrived during the
+                    // wait; a reply split over several segments is read on.
+                    if (iSize < arrRecBytes.Length && m_skt.Available == 0)
                     {
                         break;
                     }
