@@ -32,17 +32,25 @@ namespace LicenseManager.Tests
             Assert.Equal(new FileInfo(m_db.LogPath).Length.ToString(), m_db.Rows("SELECT LINES FROM LOG_LOG")[0][0]);
         }
 
-        [Fact]
-        public void ColumnTextIsReadBackAsThePropertysType()
+        public class TypedRow : GarvaLor.BaseTable
         {
-            GarvaLor.LOG_LOG row = new GarvaLor.LOG_LOG();
+            public short NOTICE { get; set; }
+            public long SIZE { get; set; }
+            public bool ENABLED { get; set; }
+            public int? LOGKEY { get; set; }
+            public System.DateTime? LOGTIME { get; set; }
+        }
 
-            Assert.Equal((short)1, row.S2Type(typeof(short), "1"));
-            Assert.Equal(5000000000L, row.S2Type(typeof(long), "5000000000"));
-            Assert.Equal(true, row.S2Type(typeof(bool), "True"));
-            Assert.Equal(7, row.S2Type(typeof(int?), "7"));
-            Assert.Null(row.S2Type(typeof(int?), ""));
-            Assert.Null(row.S2Type(typeof(System.DateTime?), ""));
+        [Fact]
+        public void ARowIsReadBackAsItsPropertiesTypes()
+        {
+            TypedRow row = new TypedRow { NOTICE = 1, SIZE = 5000000000L, ENABLED = true, LOGKEY = 7 };
+            m_db.Rows(row.GetCreateTableStr("TYPEDROW"));
+            m_db.Rows(row.GetInsertRecordStr("TYPEDROW"));
+
+            TypedRow read = new TypedRow();
+            Assert.Equal(GarvaLor.ErrorStatus.eOk, read.SelectSingleLineData(GarvaLor.DbHelper.DbPath, "TYPEDROW", 1));
+            Assert.Equal(new object[] { (short)1, 5000000000L, true, 7, null }, new object[] { read.NOTICE, read.SIZE, read.ENABLED, read.LOGKEY, read.LOGTIME });
         }
 
         [Fact]

@@ -167,8 +167,10 @@ namespace GarvaLor
                 return str == string.Empty ? null : S2Type(Nullable.GetUnderlyingType(type), str);
             if (type == typeof(int))
                 return S2Int(str);
-            else if (type == typeof(short) || type == typeof(long) || type == typeof(bool))
+            else if (type == typeof(short) || type == typeof(long))
                 return Convert.ChangeType(str, type);
+            else if (type == typeof(bool))
+                return str == "1" || str == bool.TrueString;
             else if (type == typeof(DateTime))
                 return S2Time(str);
             else if (type == typeof(TimeSpan))
