@@ -163,8 +163,9 @@ namespace GarvaLor
         /// </summary>
         public object S2Type(Type type, string str)
         {
-            if (Nullable.GetUnderlyingType(type) != null)
-                return str == string.Empty ? null : S2Type(Nullable.GetUnderlyingType(type), str);
+            Type underlying = Nullable.GetUnderlyingType(type);
+            if (underlying != null)
+                return str == string.Empty ? null : S2Type(underlying, str);
             if (type == typeof(int))
                 return S2Int(str);
             else if (type == typeof(short) || type == typeof(long))
