@@ -91,7 +91,7 @@ namespace GarvaLor
         /// Only int, short, long and int? map to INTEGER. Every other type, including enums,
         /// DateTime and nullable DateTime, is stored as TEXT.
         /// </summary>
-        public string S(Type type)
+        public string SqlType(Type type)
         {
             if (type == typeof(int) || type == typeof(short) || type == typeof(long) || type == typeof(int?) )
                 return "INTEGER";
@@ -104,7 +104,7 @@ namespace GarvaLor
         /// 'O''Neil'. Dates use a fixed 24-hour pattern, so 5 Mar 2021 14:07:09 becomes '2021-03-05
         /// 14:07:09'.
         /// </summary>
-        public string S(object value)
+        public string SqlLiteral(object value)
         {
             if (value == null)
                 return "NULL";
@@ -158,7 +158,7 @@ namespace GarvaLor
         }
 
         /// <summary>
-        /// Reverses S(object). An empty string (a DB NULL) gives null for a nullable type; any type
+        /// Reverses SqlLiteral. An empty string (a DB NULL) gives null for a nullable type; any type
         /// not listed is assigned back as the raw string.
         /// </summary>
         public object S2Type(Type type, string str)
@@ -194,7 +194,7 @@ namespace GarvaLor
             {
                 var info = Props[i];
                 var structName = info.Name;                 // 属性名
-                var colDataType = S(info.PropertyType);     //数据类型
+                var colDataType = SqlType(info.PropertyType);     //数据类型
                                                             //是否主键、自增等的信息
                 var myAttr = Attribute.GetCustomAttribute(info, typeof(RecordAttribute)) as RecordAttribute;
 
@@ -260,7 +260,7 @@ namespace GarvaLor
             for (int i = 0; i < Props.Length; i++)
             {
                 var info = Props[i];
-                var value = S(info.GetValue(this, null));
+                var value = SqlLiteral(info.GetValue(this, null));
                 sbInfos[i] = new StringBuilder();
 
                 if (i == Props.Length - 1)
@@ -286,7 +286,7 @@ namespace GarvaLor
             for (int i = 0; i < Props.Length; i++)
             {
                 var info = Props[i];
-                var value = S(info.GetValue(this, null));
+                var value = SqlLiteral(info.GetValue(this, null));
                 var name = info.Name;
                 sbInfos[i] = new StringBuilder();
 
