@@ -183,9 +183,9 @@ namespace Charts
         public static HSL RGB2HSL(int red, int green, int blue)
         {
             double h = 0, s = 0, l = 0;
-            double r = Convert.ToDouble((double)red / 255);
-            double g = Convert.ToDouble((double)green / 255);
-            double b = Convert.ToDouble((double)blue / 255);
+            double r = (double)red / 255;
+            double g = (double)green / 255;
+            double b = (double)blue / 255;
             //求出rgb最大值
             double max = Math.Max(r, Math.Max(g, b));
             //求出rgb最小值
@@ -237,7 +237,7 @@ namespace Charts
 
         public static HSL RGB2HSL(Color color)
         {
-            return RGB2HSL((int)color.R, (int)color.G, (int)color.B);
+            return RGB2HSL(color.R, color.G, color.B);
         }
 
         /// <summary>

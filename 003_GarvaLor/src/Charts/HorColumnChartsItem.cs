@@ -276,7 +276,7 @@ namespace Charts
                     var left = (float)currentXPos;
                     var right = left + (float)length;
                     var top = (float)currentYPos;
-                    var bottom = (float)top + blockHeight;
+                    var bottom = top + blockHeight;
                     var rect = RectangleF.FromLTRB(left, top, right, bottom);
 
                     if (Is3D)

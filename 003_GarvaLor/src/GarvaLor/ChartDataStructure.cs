@@ -254,7 +254,7 @@ namespace GarvaLor
 
             List<Node> nodesA = tlMerge.NodeList;
             //深层拷贝
-            List<Node> nodesB = this.NodeList.DeepCopy() as List<Node>;
+            List<Node> nodesB = this.NodeList.DeepCopy();
             //清空本容器，创建新数据
             this.NodeList.Clear();
             
@@ -337,7 +337,7 @@ namespace GarvaLor
                 return NodeList[index].Sum;
             }
             //插入点在0 左边
-            else if (index == (0-0-1))
+            else if (index == -1)
             {
                 return 0;
             }

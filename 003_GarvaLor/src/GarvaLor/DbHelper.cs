@@ -194,8 +194,7 @@ namespace GarvaLor
                     if (!sdr.Read()) return ErrorStatus.eNoReadData;
                     string val = sdr.GetString(0);
 
-                    object o = Enum.Parse(typeof(EventType), val);
-                    eType = (EventType)o;
+                    eType = (EventType)Enum.Parse(typeof(EventType), val);
 
                     sdr.Close();
                 }
@@ -473,24 +472,24 @@ namespace GarvaLor
                             "FROM productlist WHERE progroup = '{0}'", eGp.ToString());
                         break;
                     case ENUM_QueryType.ProUsingStatus:
-                        SCmd.CommandText = string.Format(@"SELECT productname AS 'ProductName', ifnull(sum([using]/[using]),'0') AS 'Using',licence AS 'Maximum'
+                        SCmd.CommandText = @"SELECT productname AS 'ProductName', ifnull(sum([using]/[using]),'0') AS 'Using',licence AS 'Maximum'
 							FROM (SELECT productname,sum(counter) AS 'using',
 							(SELECT licence FROM productlist WHERE licence > 0 AND product = productname) AS 'licence'
-							FROM (SELECT * FROM lm_log LIMIT (SELECT max(logkey) FROM lm_log WHERE event = 'Start'),-1) GROUP BY userpc,productname HAVING sum(counter) >= 0 AND productname != '') GROUP BY productname;");
+							FROM (SELECT * FROM lm_log LIMIT (SELECT max(logkey) FROM lm_log WHERE event = 'Start'),-1) GROUP BY userpc,productname HAVING sum(counter) >= 0 AND productname != '') GROUP BY productname;";
                         break;
                     case ENUM_QueryType.ProUsingDetails:
-                        SCmd.CommandText = string.Format(@"SELECT userpc AS 'User',productname AS 'ProductName', case event WHEN 'Out' THEN 'Using' END AS 'Status',logtime AS 'StartDate','0' AS 'UsageTime' FROM lm_log GROUP BY userpc,productname HAVING sum(counter)>0;");
+                        SCmd.CommandText = @"SELECT userpc AS 'User',productname AS 'ProductName', case event WHEN 'Out' THEN 'Using' END AS 'Status',logtime AS 'StartDate','0' AS 'UsageTime' FROM lm_log GROUP BY userpc,productname HAVING sum(counter)>0;";
                         break;
                     case ENUM_QueryType.ProLicenceNotZero:
-                        SCmd.CommandText = string.Format(@"SELECT product AS 'ProductName','0' AS 'Using',licence as 'Maximum' FROM productlist WHERE licence > 0");
+                        SCmd.CommandText = @"SELECT product AS 'ProductName','0' AS 'Using',licence as 'Maximum' FROM productlist WHERE licence > 0";
                         break;
                     case ENUM_QueryType.QueryLM_LOGDataCount:
-                        SCmd.CommandText = string.Format(@"SELECT count(*) FROM lm_log");
+                        SCmd.CommandText = @"SELECT count(*) FROM lm_log";
                         break;
                     case ENUM_QueryType.QueryLastLogtime:
-                        SCmd.CommandText = string.Format(@"SELECT logtime FROM (SELECT * FROM lm_log LIMIT (SELECT max(logkey) FROM lm_log WHERE event = 'Start'),-1) WHERE userpc = @userpc AND productname = @proname AND event = 'Out' ORDER BY logtime DESC LIMIT (SELECT sum(counter) AS 'N' FROM (SELECT * FROM lm_log LIMIT (SELECT max(logkey) FROM lm_log WHERE event = 'Start'),-1) 
+                        SCmd.CommandText = @"SELECT logtime FROM (SELECT * FROM lm_log LIMIT (SELECT max(logkey) FROM lm_log WHERE event = 'Start'),-1) WHERE userpc = @userpc AND productname = @proname AND event = 'Out' ORDER BY logtime DESC LIMIT (SELECT sum(counter) AS 'N' FROM (SELECT * FROM lm_log LIMIT (SELECT max(logkey) FROM lm_log WHERE event = 'Start'),-1) 
 				WHERE userpc = @userpc and productname = @proname 
-				GROUP BY userpc,productname)-1,1;");
+				GROUP BY userpc,productname)-1,1;";
                         SCmd.Parameters.AddWithValue("@userpc", szUserpc ?? String.Empty);
                         SCmd.Parameters.AddWithValue("@proname", szProName ?? String.Empty);
                         break;

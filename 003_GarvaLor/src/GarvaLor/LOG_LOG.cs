@@ -34,8 +34,7 @@ namespace GarvaLor
         /// </summary>
         public LOG_LOG_Writer ToWriter()
         {
-            var writer = new LOG_LOG_Writer(LINES, LASTDAY, REPLTIME);
-            return writer;
+            return new LOG_LOG_Writer(LINES, LASTDAY, REPLTIME);
         }
     }
 
