@@ -22,15 +22,15 @@ namespace CydaNor
         /// </summary>
         public static void Start2Watch()
         {
-            GarvaLor.GLMServiceSettings setting = null; 
+            GLMServiceSettings setting = null; 
 
             if (!File.Exists(GLM_Server.env.ConfigFile))
             {
-                LogHelper.WriteLog("XML setting file not found," + GLM_Server.env.ConfigFile);
+                LogHelper.WriteLog(m_strXMLNotFound + "," + GLM_Server.env.ConfigFile);
                 return;
             }
             else
-                setting = XmlHelper.Xml2Object(GLM_Server.env.ConfigFile, typeof(GarvaLor.GLMServiceSettings)) as GarvaLor.GLMServiceSettings;
+                setting = XmlHelper.Xml2Object(GLM_Server.env.ConfigFile, typeof(GLMServiceSettings)) as GLMServiceSettings;
 
             if (setting == null)
             {

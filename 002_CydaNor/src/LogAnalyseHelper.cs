@@ -172,7 +172,7 @@ namespace CydaNor
                             LogHelper.WriteLog(m_strUpdateLOG_LOGFailed + " (SERVER_START_ON:" + eUpdateResult.ToString() + ")");
 
                         //判断数据库最后一条数据是否为“EXITING_DUE_TO”
-                        EventType eLastEvent = new EventType();
+                        EventType eLastEvent;
                         // If this query fails, the whole line is skipped, including the server
                         // start insert. An empty table means there is nothing to check in.
                         ErrorStatus eResult = DbHelper.SelectLastETypeByLM(out eLastEvent);
@@ -185,9 +185,9 @@ namespace CydaNor
                         //没有签出记录，表格为空，不需要自动签入
                         if (eLastEvent != EventType.Exit && eResult != ErrorStatus.eNoReadData)
                         {
-                            ErrorStatus eResult1 = DbHelper.AutoCheckIn(dtHeadTime);
-                            if (eResult1 != ErrorStatus.eOk)
-                                LogHelper.WriteLog(m_strInsertServerStartFailed + " (" + eResult1.ToString() + ")");
+                            ErrorStatus eCheckInResult = DbHelper.AutoCheckIn(dtHeadTime);
+                            if (eCheckInResult != ErrorStatus.eOk)
+                                LogHelper.WriteLog(m_strInsertServerStartFailed + " (" + eCheckInResult.ToString() + ")");
                         }
 
                         ErrorStatus eInsert = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.Start, dtHeadTime) });
@@ -199,9 +199,9 @@ namespace CydaNor
                 {
                     // AutoCheckIn runs before the exit event is inserted. This keeps the exit as
                     // the last LM_LOG event, so the next server start skips its own AutoCheckIn.
-                    ErrorStatus eResult1 = DbHelper.AutoCheckIn(dtHeadTime);
-                    if (eResult1 != ErrorStatus.eOk)
-                        LogHelper.WriteLog(m_strInsertServerStartFailed + " (" + eResult1.ToString() + ")");
+                    ErrorStatus eCheckInResult = DbHelper.AutoCheckIn(dtHeadTime);
+                    if (eCheckInResult != ErrorStatus.eOk)
+                        LogHelper.WriteLog(m_strInsertServerStartFailed + " (" + eCheckInResult.ToString() + ")");
 
                     ErrorStatus eResult = DbHelper.InsertLogDataToLM(new List<LM_LOG_Writer> { GetRecordsDataWriter(strRecord, EventType.Exit, dtHeadTime) });
                     if (eResult != ErrorStatus.eOk)
@@ -209,14 +209,14 @@ namespace CydaNor
                 }
                 else if (strRecord.Contains(m_TIMESTAMP))
                 {
-                    DateTime dtLMoTimeStamp;
-                    if (GetDate(strRecord, ENUM_TimeType.TimeStamp, out dtLMoTimeStamp))
+                    DateTime dtTimeStamp;
+                    if (GetDate(strRecord, ENUM_TimeType.TimeStamp, out dtTimeStamp))
                     {
                         // Only a timestamp date that differs from LASTDAY rewrites LOG_LOG. The
                         // TIMESTAMP event is inserted either way.
-                        if (dtLMoTimeStamp.ToShortDateString() != m_logLog.LASTDAY.ToString())
+                        if (dtTimeStamp.ToShortDateString() != m_logLog.LASTDAY.ToString())
                         {
-                            m_logLog.LASTDAY = new SysDate(dtLMoTimeStamp);
+                            m_logLog.LASTDAY = new SysDate(dtTimeStamp);
                             m_logLog.REPLTIME = dtHeadTime.TimeOfDay;
 
                             //保存工作编辑
@@ -262,8 +262,6 @@ namespace CydaNor
         /// </summary>
         private static LM_LOG_Writer GetRecordsDataWriter(string strData, EventType eType, DateTime dtHeadTime)
         {
-            LM_LOG_Writer writer = new LM_LOG_Writer();
-
             string strUser = "UNKNOW";
             string strPcName = "UNKNOW";
             string strProductCode = "";
@@ -290,8 +288,7 @@ namespace CydaNor
                     LogHelper.WriteLog(m_strUnknowUser + " (" + strTmp + ")");
             }
 
-            writer = new LM_LOG_Writer{TimeOfDay = dtHeadTime.TimeOfDay, Event = eType,ProductCode = strProductCode, UserID = strUser, PcID = strPcName};
-            return writer;
+            return new LM_LOG_Writer{TimeOfDay = dtHeadTime.TimeOfDay, Event = eType,ProductCode = strProductCode, UserID = strUser, PcID = strPcName};
         }
 
         /// <summary>
@@ -406,13 +403,13 @@ namespace CydaNor
         /// Copies the three saved fields into the writer type that DbHelper.UpdateLogDataToLOG
         /// takes.
         /// </summary>
-        private static LOG_LOG_Writer GetLog_Log_Writer(LOG_LOG m_logLog)
+        private static LOG_LOG_Writer GetLog_Log_Writer(LOG_LOG logLog)
         {
             LOG_LOG_Writer log = new LOG_LOG_Writer
             {               
-                Lines = m_logLog.LINES,
-                LastDay = m_logLog.LASTDAY,
-                ReplTime = m_logLog.REPLTIME
+                Lines = logLog.LINES,
+                LastDay = logLog.LASTDAY,
+                ReplTime = logLog.REPLTIME
             };
                 
             return log;            

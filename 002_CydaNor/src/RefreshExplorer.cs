@@ -20,17 +20,17 @@ namespace CydaNor
         /// </summary>
         private static long lLogFileLength = -1;
 
-        private static GarvaLor.GLMServiceSettings m_serSetting = null;
+        private static GLMServiceSettings m_serSetting = null;
         
         public static void Start2Refresh()
         {
             if (!File.Exists(GLM_Server.env.ConfigFile))
             {
-                LogHelper.WriteLog("XML setting file not found," + GLM_Server.env.ConfigFile);
+                LogHelper.WriteLog(m_strXMLNotFound + "," + GLM_Server.env.ConfigFile);
                 return;
             }                
             else
-                m_serSetting = XmlHelper.Xml2Object(GLM_Server.env.ConfigFile, typeof(GarvaLor.GLMServiceSettings)) as GarvaLor.GLMServiceSettings;
+                m_serSetting = XmlHelper.Xml2Object(GLM_Server.env.ConfigFile, typeof(GLMServiceSettings)) as GLMServiceSettings;
 
             if (m_serSetting == null)
             {
