@@ -161,7 +161,7 @@ namespace BelreRa
             if (m_iColumnIndex == 1)
                 if (!regular.IsMatch(strModifiedValue))
                 {
-                    ((System.Windows.Controls.TextBox)e.EditingElement).Text = (string)m_strOldValue;
+                    ((System.Windows.Controls.TextBox)e.EditingElement).Text = m_strOldValue;
                     // The editor text is reset to the old value and nothing is written.
                     return;
                 }
@@ -178,7 +178,7 @@ namespace BelreRa
         private void M_menu_SendMenuIndex(int iTabIndex)
         {
             // Menu indexes beyond the number of tabs are reported as not found.
-            if ((Convert.ToInt32(this.tab_content.Items.Count) - 1) >= iTabIndex)
+            if ((this.tab_content.Items.Count - 1) >= iTabIndex)
             {
                 this.tab_content.SelectedIndex = iTabIndex;
                 switch (iTabIndex)
@@ -216,20 +216,20 @@ namespace BelreRa
         {     
             // Relies on the dictionary giving its keys back in insertion order, so the menu index
             // i lines up with the tab index.
-            Dictionary<string, string> m_dic_iMenuInfo = GetMenuConent();
-            List<string> m_list_menucontent = new List<string>(m_dic_iMenuInfo.Keys);
-            for (int i = 0; i < m_dic_iMenuInfo.Keys.Count; i++)
+            Dictionary<string, string> dicMenuInfo = GetMenuConent();
+            List<string> listMenuContent = new List<string>(dicMenuInfo.Keys);
+            for (int i = 0; i < dicMenuInfo.Keys.Count; i++)
             {
-                string m_strMenuKey = m_dic_iMenuInfo[m_list_menucontent[i]];
+                string strMenuKey = dicMenuInfo[listMenuContent[i]];
                 // The icon is read by the resource key paired with the caption, converted to PNG
                 // and turned into a WPF image.
-                Bitmap bmp = Properties.Resources.ResourceManager.GetObject(m_strMenuKey) as Bitmap;
+                Bitmap bmp = Properties.Resources.ResourceManager.GetObject(strMenuKey) as Bitmap;
                 MemoryStream ms = new MemoryStream();
                 bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                 ImageSourceConverter imageSourceConverter = new ImageSourceConverter();
                 ImageSource imageSource = (ImageSource)imageSourceConverter.ConvertFrom(ms);
 
-                m_menu = new iMenu(m_list_menucontent[i], i, imageSource);
+                m_menu = new iMenu(listMenuContent[i], i, imageSource);
                 m_menu.SendMenuIndex += new MenuSwitch(M_menu_SendMenuIndex);
                 m_menu.Margin = new Thickness(5.0d);
                 this.skp_menuContainer.Children.Add(m_menu);
@@ -242,8 +242,8 @@ namespace BelreRa
 
             // Loaded after the timer exists, because setting the checkboxes below can start it.
             this.m_setting = CommonHelper.PublicMethods.GetConfigObject<Settings>(App.env.ConfigFile);
-            this.chk_tab0_isAutoUpdate.IsChecked = (bool)this.m_setting.IsAutoUpdate;
-            this.chk_tab0_isShow3DView.IsChecked = (bool)this.m_setting.BIsShow3DView;
+            this.chk_tab0_isAutoUpdate.IsChecked = this.m_setting.IsAutoUpdate;
+            this.chk_tab0_isShow3DView.IsChecked = this.m_setting.BIsShow3DView;
 
             System.Data.DataTable dt;
             CommonHelper.ErrorStatus status = CommonHelper.DbHelper.QueryDataByQueryType
@@ -349,10 +349,10 @@ namespace BelreRa
                 for (int i = 0; i < dtProductInfo.Rows.Count; i++)
                 {
                     string strid = dtProductInfo.Rows[i][0].ToString();
-                    string strproductversin = dtProductInfo.Rows[i][1].ToString();
+                    string strProductName = dtProductInfo.Rows[i][1].ToString();
 
                     status = CommonHelper.DbHelper.QueryDataByQueryType
-                        (out dtChildDateTime, ENUM_QueryType.QueryLastLogtime, CommonHelper.ProductOem.kInvalid, strid, strproductversin);
+                        (out dtChildDateTime, ENUM_QueryType.QueryLastLogtime, CommonHelper.ProductOem.kInvalid, strid, strProductName);
                     // Products whose start time query fails or returns nothing are skipped and
                     // keep their row as it is.
                     if (status == CommonHelper.ErrorStatus.eInvalidData || dtChildDateTime.Rows.Count == 0)
