@@ -405,14 +405,12 @@ namespace CydaNor
         /// </summary>
         private static LOG_LOG_Writer GetLog_Log_Writer(LOG_LOG logLog)
         {
-            LOG_LOG_Writer log = new LOG_LOG_Writer
+            return new LOG_LOG_Writer
             {               
                 Lines = logLog.LINES,
                 LastDay = logLog.LASTDAY,
                 ReplTime = logLog.REPLTIME
             };
-                
-            return log;            
         }
 
         /// <summary>
